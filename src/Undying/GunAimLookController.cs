@@ -17,11 +17,9 @@ namespace Undying
         {
             bool lookExecute = this.LookEnable;
             int weight = lookExecute ? 1 : 0;
-            // The current constraint weight is read here before the null check below, so the
-            // constraint must always be assigned.
-            float value = Mathf.Lerp(this.multiRotationConstraint.weight, weight, Time.deltaTime * lerpSpeed);
             if (this.multiRotationConstraint != null)
             {
+                float value = Mathf.Lerp(this.multiRotationConstraint.weight, weight, Time.deltaTime * lerpSpeed);
                 this.multiRotationConstraint.weight = value;
             }
             if (lookExecute && gunAimTargetEffector != null)
