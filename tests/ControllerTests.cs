@@ -26,28 +26,29 @@ public class ControllerTests
 
     T Add<T>() where T : Component, new() => character.AddComponent<T>();
 
+    void Frame() => Engine.Frame(0.1f, character);
+
     [Fact]
     public void LookEasesTheWeightsUpAndPutsTheEffectorOnTheTargetMirroredToTheFront()
     {
         character.transform.position = new Vector3(5, 0, 5);
-        MultiAimConstraint aimX = Add<MultiAimConstraint>(), aimZ = Add<MultiAimConstraint>();
-        var rotation = Add<MultiRotationConstraint>();
+        var (aimX, aimZ, rotation) = (Add<MultiAimConstraint>(), Add<MultiAimConstraint>(), Add<MultiRotationConstraint>());
         GameObject effector = new GameObject(), target = At(6, 1, 8).gameObject;
         var look = Engine.Fill(Add<LookController>(), ("aimX", aimX), ("aimZ", aimZ), ("multiRotationConstraint", rotation), ("aimEffector", effector));
         look.LookEnable = true;
         look.AimTarget = target;
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.All(new RigConstraint[] { aimX, aimZ, rotation }, c => Assert.Equal(0.2f, c.weight, 5));
         Near(new Vector3(6, 1, 8), effector.transform.position);
         target.transform.position = new Vector3(6, 1, 3);
-        Engine.Frame(0.1f, character);
+        Frame();
         Near(new Vector3(6, 1, 7), effector.transform.position);
 
         look.AimTarget = null;
-        Engine.Frame(0.1f, character);
+        Frame();
         look.AimTarget = target;
         look.LookEnable = false;
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.All(new RigConstraint[] { aimX, aimZ, rotation }, c => Assert.Equal(0.2304f, c.weight, 5));
         Near(new Vector3(6, 1, 7), effector.transform.position);
     }
@@ -85,24 +86,23 @@ public class ControllerTests
         var (rotation, effector) = (Add<MultiRotationConstraint>(), At(0, 0, 0));
         var gun = Engine.Fill(Add<GunAimLookController>(), ("multiRotationConstraint", rotation), ("gunAimTargetEffector", effector));
         gun.SetEnable(true, new Vector3(3, 1, 2));
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.Equal("GunAimLookController.SetEnable, enable: True" + Environment.NewLine, console.ToString());
         Assert.Equal((0.2f, 30.964f), (rotation.weight, MathF.Round(effector.localEulerAngles.x, 3)));
         gun.SetEnable(false, new Vector3(3, 1, 2));
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.Equal((0.16f, 30.964f), (rotation.weight, MathF.Round(effector.localEulerAngles.x, 3)));
     }
 
     [Fact]
     public void GunAimWithNoRotationConstraintCountsADistanceUnderOneAsOneAndKeepsTheFirstPoint()
     {
-        character.transform.position = new Vector3(3, 1, 0);
         var effector = At(0, 0, 0);
         // No rotation constraint: the frame must still pitch the effector.
         var gun = Engine.Fill(Add<GunAimLookController>(), ("gunAimTargetEffector", effector));
-        gun.SetEnable(true, new Vector3(3.5f, 1, 0));
-        gun.SetEnable(true, new Vector3(3, 1, 2));
-        Engine.Frame(0.1f, character);
+        gun.SetEnable(true, new Vector3(0.5f, 0, 0));
+        gun.SetEnable(true, new Vector3(0, 0, 2));
+        Frame();
         Assert.Equal(50.194f, effector.localEulerAngles.x, 3);
     }
 
@@ -120,13 +120,13 @@ public class ControllerTests
         var hands = Hands();
         ik.data.targetPositionWeight = 0.7f;
         hands.HoldHandsActive = true;
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.Equal((0.2f, 0.2f, 0.7f), (ik.weight, handRotation.weight, hands.AnimProgress));
         ik.weight = 0.06f;
         hands.HoldHandsActive = false;
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.Equal((0.048f, 0.048f), (ik.weight, handRotation.weight));
-        Engine.Frame(0.1f, character);
+        Frame();
         Assert.Equal((0f, 0f), (ik.weight, handRotation.weight));
     }
 
@@ -163,7 +163,7 @@ public class ControllerTests
         Assert.Equal("", console.ToString());
         Engine.Fill(hands, ("drawGizmos", true));
         Engine.DrawGizmos(character);
-        Assert.Equal($"Gizmos.DrawSphere color {Color.yellow} center {new Vector3(0, 1.5f, 3)} radius 0.05{Environment.NewLine}" +
-            $"Gizmos.DrawSphere color {Color.black} center {new Vector3(0, 1.5f, 1)} radius 0.05{Environment.NewLine}", console.ToString());
+        string Sphere(Color color, Vector3 center) => $"Gizmos.DrawSphere color {color} center {center} radius 0.05{Environment.NewLine}";
+        Assert.Equal(Sphere(Color.yellow, new Vector3(0, 1.5f, 3)) + Sphere(Color.black, new Vector3(0, 1.5f, 1)), console.ToString());
     }
 }

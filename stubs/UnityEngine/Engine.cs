@@ -1,7 +1,6 @@
-// Stand-in for the Unity engine: only the members that the scripts, the start and the tests call.
-// Transform.TransformPoint and InverseTransformPoint apply the transform's position only: no
-// rotation, scale or parents. Engine plays the engine's own part: it fills serialized fields as
-// loading a scene does, steps frames as the player loop does and calls OnDrawGizmos as the editor.
+// Stand-in for the Unity engine: only what the scripts, the start and the tests call. TransformPoint
+// and InverseTransformPoint apply the position only: no rotation, scale or parents. Engine plays the
+// engine's part: it fills fields as a scene loads, steps frames and calls OnDrawGizmos.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -105,10 +104,8 @@ namespace UnityEngine
         public static float Atan(float f) => MathF.Atan(f);
     }
 
-    public struct Vector3
+    public record struct Vector3(float x, float y, float z)
     {
-        public float x, y, z;
-        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude == 0 ? this : this * (1 / magnitude);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -119,10 +116,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:0.###}, {y:0.###}, {z:0.###})";
     }
 
-    public struct Vector2
+    public record struct Vector2(float x, float y)
     {
-        public float x, y;
-        public Vector2(float x, float y) { this.x = x; this.y = y; }
         float length => MathF.Sqrt(x * x + y * y);
         public Vector2 normalized => length == 0 ? this : this * (1 / length);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);

@@ -24,7 +24,7 @@ namespace UnityEngine.Animations.Rigging
         public WeightedTransformArray sourceObjects { get; set; }
     }
 
-    /// <summary>A value type, as the engine's: a copy is changed apart from the original.</summary>
+    // A value type: a copy changes apart from the original.
     public struct WeightedTransformArray
     {
         [InlineArray(8)]
