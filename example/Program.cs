@@ -23,7 +23,7 @@ MultiRotationConstraint lookRotation = Add<MultiRotationConstraint>(), spineRota
 var slingshotConstraint = Add<MultiPositionConstraint>();
 var ik = Add<TwoBoneIKConstraint>();
 ik.data.targetPositionWeight = 1;
-GameObject aimEffector = At(0, 1.6f, 1).gameObject, lookTarget = new GameObject();
+GameObject aimEffector = At(0, 1.6f, 1).gameObject, lookTarget = At(point.x, point.y, point.z).gameObject;
 Transform gunEffector = At(0.2f, 1.4f, 0.3f), handTarget = At(-0.2f, 1.2f, 0.3f);
 
 var look = Engine.Fill(Add<LookController>(), ("aimX", aimX), ("aimZ", aimZ), ("multiRotationConstraint", lookRotation), ("aimEffector", aimEffector));
@@ -36,7 +36,6 @@ var hands = Engine.Fill(Add<HoldHandsController>(), ("ik", ik), ("handRotationCo
 
 void Phase(bool on)
 {
-    lookTarget.transform.position = point;
     look.LookEnable = on;
     look.AimTarget = lookTarget;
     slingshot.Pulling = on;
