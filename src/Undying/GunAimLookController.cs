@@ -31,7 +31,7 @@ namespace Undying
                 distance = distance <= 1 ? 1 : distance;
                 // Pitch in degrees from height minus the target's relative height; e.g. height
                 // 1.2, target at the same height, distance 2 gives atan(0.6) ≈ 31°.
-                var angle = Mathf.Atan((height - (aimPos.y - transform.position.y)) / distance) * 57.29578f;
+                var angle = Mathf.Atan((height - (aimPos.y - transform.position.y)) / distance) * Mathf.Rad2Deg;
                 gunAimTargetEffector.transform.localEulerAngles = new Vector3(angle, 0, 0);
             }
         }
