@@ -32,7 +32,7 @@ namespace Undying
                 // Pitch in degrees from height minus the target's relative height; e.g. height
                 // 1.2, target at the same height, distance 2 gives atan(0.6) ≈ 31°.
                 var angle = Mathf.Atan((height - (aimPos.y - transform.position.y)) / distance) * Mathf.Rad2Deg;
-                gunAimTargetEffector.transform.localEulerAngles = new Vector3(angle, 0, 0);
+                gunAimTargetEffector.localEulerAngles = new Vector3(angle, 0, 0);
             }
         }
 

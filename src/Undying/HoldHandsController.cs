@@ -70,7 +70,7 @@ namespace Undying
         {
             if (!enabled) return;
             _rawPosition = targetPosition;
-            Vector3 upperArmPosition = upperArm.transform.position;
+            Vector3 upperArmPosition = upperArm.position;
             Vector3 upperArmDis = targetPosition - upperArmPosition;
             float distance = upperArmDis.magnitude;
             targetPosDistanceWithUpperArm = distance;
