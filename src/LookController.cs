@@ -30,11 +30,11 @@ public class LookController : MonoBehaviour
         }
         if (lookExecute && aimEffector != null)
         {
-            Vector3 posZ = transform.InverseTransformPoint(AimTarget.transform.position);
+            Vector3 localTargetPosition = transform.InverseTransformPoint(AimTarget.transform.position);
             // Mirroring a point behind the character to the front keeps the head from twisting
             // backwards toward targets at its rear.
-            if (posZ.z < 0f) posZ.z = -posZ.z;
-            aimEffector.transform.position = transform.TransformPoint(posZ);
+            if (localTargetPosition.z < 0f) localTargetPosition.z = -localTargetPosition.z;
+            aimEffector.transform.position = transform.TransformPoint(localTargetPosition);
         }
     }
 

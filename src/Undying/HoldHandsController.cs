@@ -82,17 +82,17 @@ namespace Undying
             }
             _adjustPosition = targetPosition;
 
-            Vector2 timeModelTargetPosition = new Vector2(targetPosition.x, targetPosition.z);
-            Vector3 Pos = transform.position;
-            Vector2 zero = new Vector2(Pos.x, Pos.z);
+            Vector2 horizontalTargetPosition = new Vector2(targetPosition.x, targetPosition.z);
+            Vector3 bodyPosition = transform.position;
+            Vector2 center = new Vector2(bodyPosition.x, bodyPosition.z);
             // On the horizontal plane the target is pushed out to protectCircleRadius from the
             // body, keeping the hand out of the torso; height is kept. A target exactly at the
             // centre has no direction and stays put.
-            if (Vector2.Distance(timeModelTargetPosition, zero) < protectCircleRadius)
+            if (Vector2.Distance(horizontalTargetPosition, center) < protectCircleRadius)
             {
-                timeModelTargetPosition = zero + (timeModelTargetPosition - zero).normalized * protectCircleRadius;
+                horizontalTargetPosition = center + (horizontalTargetPosition - center).normalized * protectCircleRadius;
             }
-            targetPosition = new Vector3(timeModelTargetPosition.x, targetPosition.y, timeModelTargetPosition.y);
+            targetPosition = new Vector3(horizontalTargetPosition.x, targetPosition.y, horizontalTargetPosition.y);
 
             // The target moves a fraction of the way each call; with positionLerpSpeed 10 at
             // deltaTime 0.016 that is 16%.
