@@ -19,8 +19,7 @@ namespace Undying
             int weight = lookExecute ? 1 : 0;
             if (this.multiRotationConstraint != null)
             {
-                float value = Mathf.Lerp(this.multiRotationConstraint.weight, weight, Time.deltaTime * lerpSpeed);
-                this.multiRotationConstraint.weight = value;
+                this.multiRotationConstraint.weight = Mathf.Lerp(this.multiRotationConstraint.weight, weight, Time.deltaTime * lerpSpeed);
             }
             if (lookExecute && gunAimTargetEffector != null)
             {

@@ -46,8 +46,7 @@ namespace Undying
                 SetIKValue(0);
                 return;
             }
-            float value = Mathf.Lerp(this.ik.weight, weight, Time.deltaTime * lerpSpeed);
-            SetIKValue(value);
+            SetIKValue(Mathf.Lerp(this.ik.weight, weight, Time.deltaTime * lerpSpeed));
         }
 
         private void OnDrawGizmos()
@@ -96,8 +95,7 @@ namespace Undying
 
             // The target moves a fraction of the way each call; with positionLerpSpeed 10 at
             // deltaTime 0.016 that is 16%.
-            Vector3 pos = Vector3.Lerp(this.target.position, targetPosition, deltaTime * positionLerpSpeed);
-            this.target.position = pos;
+            this.target.position = Vector3.Lerp(this.target.position, targetPosition, deltaTime * positionLerpSpeed);
         }
 
         public Vector3 GetOtherHandTargetPosition()
